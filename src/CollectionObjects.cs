@@ -29,6 +29,13 @@ namespace Caldelor.Terminology
         public List<CollectionLanguage> Language { get; set; }
     }
 
+    [XmlRoot(ElementName = "domain")]
+    public class CollectionDomain
+    {
+        [XmlElement(ElementName = "id")]
+        public string Id { get; set; }
+    }
+
     [XmlRoot(ElementName = "domains")]
     public class CollectionDomains
     {
@@ -59,6 +66,13 @@ namespace Caldelor.Terminology
         public CollectionDomains Domains { get; set; }
     }
 
+    [XmlRoot(ElementName = "collections")]
+    public class Collections
+    {
+        [XmlElement(ElementName = "collection")]
+        public List<Collection> Collection { get; set; }
+    }
+
     public class CollectionType : IEquatable<CollectionType>
     {
         public int? Id { get; set; }
@@ -73,5 +87,31 @@ namespace Caldelor.Terminology
             if (other == null) return false;
             return (this.Id == other.Id && this.Name == other.Name);
         }
+    }
+
+    /// <summary>
+    /// Parent holds the parent domain's id and is absent for a top-level domain.
+    /// </summary>
+    [XmlRoot(ElementName = "domain")]
+    public class Domain
+    {
+        [XmlElement(ElementName = "id")]
+        public string Id { get; set; }
+        [XmlElement(ElementName = "name")]
+        public string Name { get; set; }
+        [XmlElement(ElementName = "parent")]
+        public string Parent { get; set; }
+    }
+
+    [XmlRoot(ElementName = "domains")]
+    public class Domains
+    {
+        [XmlElement(ElementName = "domain")]
+        public List<Domain> Domain { get; set; }
+    }
+
+    public class TopLevelDomain : Domain
+    {
+        public IEnumerable<Domain> Children { get; set; }
     }
 }

@@ -25,7 +25,7 @@ namespace Caldelor.Terminology {
 
 		private Dictionary<Tuple<string, string>, CollectionType> collectionTypeMatrix;
 
-		private string _baseUrl = "https://api.taas-project.eu/";
+		private string _baseUrl = Environment.GetEnvironmentVariable("TERMINOLOGY_SERVICE_URL") ?? "https://api.taas-project.eu/";
 
 		public TaasService() { }
 

@@ -65,4 +65,20 @@ namespace Caldelor.Terminology
         [XmlElement(ElementName = "name")]
         public string Name { get; set; }
     }
+
+    [XmlRoot(ElementName = "languages")]
+    public class Languages
+    {
+        [XmlElement(ElementName = "language")]
+        public List<Language> Language { get; set; }
+    }
+
+    [XmlRoot(ElementName = "info")]
+    public class Info
+    {
+        [XmlElement(ElementName = "user")]
+        public User User { get; set; }
+        [XmlElement(ElementName = "messages")]
+        public Messages Messages { get; set; }
+    }
 }

@@ -134,14 +134,13 @@ namespace Caldelor.Terminology {
 				data = sr.ReadToEnd();
 			}
 			var domainsObj = Utilities.DeserializeObject<Domains>(data);
-			// Domains without a parent are grouped under the key "root"; the dictionary lookups
-			// below throw KeyNotFoundException when there are no top-level domains or when a
-			// top-level domain has no children.
+			// Domains without a parent are grouped under the key "root"; the "root" lookup below
+			// throws KeyNotFoundException when there are no top-level domains, and a top-level
+			// domain without children gets none.
 			var domainsByParent = domainsObj.Domain.GroupBy(domain => domain.Parent ?? "root").Select(g => g).ToDictionary(g => g.Key);
-			// Deferred query: the children lookup runs during enumeration, so a missing key fails
-			// in the caller rather than here.
+			// Deferred query: the children lookup runs during enumeration, in the caller.
 			var domains = from topDomain in domainsByParent["root"].OrderBy(topDomain => topDomain.Name)
-				select new TopLevelDomain {Id = topDomain.Id, Name = topDomain.Name, Children = domainsByParent[topDomain.Id].OrderBy(child => child.Name)};
+				select new TopLevelDomain {Id = topDomain.Id, Name = topDomain.Name, Children = (domainsByParent.GetValueOrDefault(topDomain.Id) ?? Enumerable.Empty<Domain>()).OrderBy(child => child.Name)};
 			return domains;
 		}
 
@@ -197,8 +196,8 @@ namespace Caldelor.Terminology {
 			// The request body must be written after ContentLength is set and before the response
 			// is requested; the length is the UTF-8 byte count, not the character count, so "é"
 			// counts as 2.
-			var requestStream = await request.GetRequestStreamAsync(cancelToken);
-			requestStream.Write(requestBytes, 0, requestBytes.Length);
+			using (var requestStream = await request.GetRequestStreamAsync(cancelToken))
+				requestStream.Write(requestBytes, 0, requestBytes.Length);
 			HttpWebResponse response;
 			try {
 				response = await request.GetResponseAsync(cancelToken) as HttpWebResponse;

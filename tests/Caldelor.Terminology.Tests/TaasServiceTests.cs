@@ -17,8 +17,8 @@ namespace Caldelor.Terminology.Tests
             var service = Service();
             var tree = TaasService.FlattenTopLevelDomains(service.GetGroupedOrderedDomains()).ToList();
 
-            Assert.Equal(new[] { "Information technology", "Hardware", "Software", "Law", "Contract law", "Criminal law" }, tree.Select(d => d.Name));
-            Assert.Equal(new[] { true, false, false, true, false, false }, tree.Select(d => d is TopLevelDomain));
+            Assert.Equal(new[] { "Information technology", "Hardware", "Software", "Law", "Contract law", "Criminal law", "Medicine" }, tree.Select(d => d.Name));
+            Assert.Equal(new[] { true, false, false, true, false, false, true }, tree.Select(d => d is TopLevelDomain));
             Assert.Equal(service.GetDomains().Select(d => d.Id).OrderBy(id => id), tree.Select(d => d.Id).OrderBy(id => id));
         }
 

@@ -110,7 +110,7 @@ namespace Caldelor.Terminology {
 
 			string data;
 			using (var responseStream = response.GetResponseStream()) {
-				var sr = new StreamReader(response.GetResponseStream());
+				var sr = new StreamReader(responseStream);
 				data = sr.ReadToEnd();
 			}
 			var domainsObj = Utilities.DeserializeObject<Domains>(data);
@@ -130,7 +130,7 @@ namespace Caldelor.Terminology {
 
 			string data;
 			using (var responseStream = response.GetResponseStream()) {
-				var sr = new StreamReader(response.GetResponseStream());
+				var sr = new StreamReader(responseStream);
 				data = sr.ReadToEnd();
 			}
 			var domainsObj = Utilities.DeserializeObject<Domains>(data);
@@ -303,7 +303,7 @@ namespace Caldelor.Terminology {
 
 			string data;
 			using (var responseStream = response.GetResponseStream()) {
-				var sr = new StreamReader(response.GetResponseStream());
+				var sr = new StreamReader(responseStream);
 				data = sr.ReadToEnd();
 			}
 			var languagesObj = Utilities.DeserializeObject<Languages>(data);
@@ -351,7 +351,7 @@ namespace Caldelor.Terminology {
 			string data;
 			using (var responseStream = response.GetResponseStream())
 			{
-				var sr = new StreamReader(response.GetResponseStream());
+				var sr = new StreamReader(responseStream);
 				data = sr.ReadToEnd();
 			}
 
@@ -462,7 +462,7 @@ namespace Caldelor.Terminology {
 			string data;
 			using (var responseStream = response.GetResponseStream())
 			{
-				var sr = new StreamReader(response.GetResponseStream());
+				var sr = new StreamReader(responseStream);
 				data = sr.ReadToEnd();
 			}
 			return Utilities.DeserializeObject<Info>(data);

@@ -137,7 +137,7 @@ namespace Caldelor.Terminology {
 			// Domains without a parent are grouped under the key "root"; the "root" lookup below
 			// throws KeyNotFoundException when there are no top-level domains, and a top-level
 			// domain without children gets none.
-			var domainsByParent = domainsObj.Domain.GroupBy(domain => domain.Parent ?? "root").Select(g => g).ToDictionary(g => g.Key);
+			var domainsByParent = domainsObj.Domain.GroupBy(domain => domain.Parent ?? "root").ToDictionary(g => g.Key);
 			// Deferred query: the children lookup runs during enumeration, in the caller.
 			var domains = from topDomain in domainsByParent["root"].OrderBy(topDomain => topDomain.Name)
 				select new TopLevelDomain {Id = topDomain.Id, Name = topDomain.Name, Children = (domainsByParent.GetValueOrDefault(topDomain.Id) ?? Enumerable.Empty<Domain>()).OrderBy(child => child.Name)};
@@ -165,8 +165,6 @@ namespace Caldelor.Terminology {
 			// Credentials and token are captured once before any await, so the whole request uses
 			// one consistent set even if settings change while it runs.
 			var local = new {
-				sourceLanguageCode = sourceLanguageCode,
-				targetLanguageCode = targetLanguageCode,
 				username = Username,
 				password = Password,
 				token = Token
@@ -174,7 +172,7 @@ namespace Caldelor.Terminology {
 
 			checkUserNameAndPassword();
 
-			var termsUrl = _baseUrl + String.Format("extraction?sourceLang={0}&method=4&targetLang={1}", local.sourceLanguageCode, local.targetLanguageCode);
+			var termsUrl = _baseUrl + String.Format("extraction?sourceLang={0}&method=4&targetLang={1}", sourceLanguageCode, targetLanguageCode);
 			if (!String.IsNullOrEmpty(domainId))
 				termsUrl += "&domain=" + domainId;
 			if (!String.IsNullOrEmpty(collectionId))
@@ -187,9 +185,7 @@ namespace Caldelor.Terminology {
 			if (!String.IsNullOrEmpty(local.token))
 				request.Headers["TaaS-User-Key"] = local.token;
 
-			var requestText = sourceSegment;
-			var e = new UTF8Encoding();
-            var requestBytes = e.GetBytes(requestText);
+            var requestBytes = Encoding.UTF8.GetBytes(sourceSegment);
 			request.ContentType = "text/plain";
 			request.ContentLength = requestBytes.Length;
 
@@ -201,11 +197,11 @@ namespace Caldelor.Terminology {
 			HttpWebResponse response;
 			try {
 				response = await request.GetResponseAsync(cancelToken) as HttpWebResponse;
-			} catch (WebException e2) {
+			} catch (WebException e) {
 				// The error response still carries the authorization headers, so the user status
 				// is recorded before the exception is rethrown; it is null when no response came
 				// back.
-				response = e2.Response as HttpWebResponse;
+				response = e.Response as HttpWebResponse;
 				lastUserStatus = ExtractUserStatus(response);
 				throw;
 			} catch (OperationCanceledException) {
@@ -254,7 +250,7 @@ namespace Caldelor.Terminology {
 				).Select(entry => new {
 					termEntry = entry.termEntry,
 					sourceName = (from langSet in entry.termEntry.XPathSelectElements("./langSet")
-						where langSet.Attributes().Any(attr => attr.Name.LocalName == "lang" && attr.Value.ToLower() == local.sourceLanguageCode)
+						where langSet.Attributes().Any(attr => attr.Name.LocalName == "lang" && attr.Value.ToLower() == sourceLanguageCode)
 						select new {
 							langSet = langSet,
 							term = langSet.XPathSelectElement("./ntig/termGrp/term") ?? langSet.XPathSelectElement("./tig/term")
@@ -266,7 +262,7 @@ namespace Caldelor.Terminology {
 				).Select(entry => new {
 					term = entry,
 					targetNames = from langSet in entry.termEntry.XPathSelectElements("./langSet")
-						where langSet.Attributes().Any(attr => attr.Name.LocalName == "lang" && attr.Value.ToLower() == local.targetLanguageCode)
+						where langSet.Attributes().Any(attr => attr.Name.LocalName == "lang" && attr.Value.ToLower() == targetLanguageCode)
 						select new {
 							langSet = langSet,
 							term = langSet.XPathSelectElement("./ntig/termGrp/term") ?? langSet.XPathSelectElement("./tig/term")
@@ -381,8 +377,7 @@ namespace Caldelor.Terminology {
 				_supportedLanguageIds = languages.Select(lang => lang.Id).ToList();
 			}
 
-			bool b = _supportedLanguageIds.Contains(sourceLanguageCode) && _supportedLanguageIds.Contains(targetLanguageCode);
-			return b;
+			return _supportedLanguageIds.Contains(sourceLanguageCode) && _supportedLanguageIds.Contains(targetLanguageCode);
 		}
 
 		/// <summary>
@@ -433,11 +428,6 @@ namespace Caldelor.Terminology {
 		}
 
 		private async Task<Info> GetUserInfoAsync(string token) {
-			var local = new {
-				username = Username,
-				password = Password
-			};
-
 			checkUserNameAndPassword();
 
 			// Without a token no request is sent and null is returned, which ValidateTokenAsync

@@ -237,13 +237,13 @@ namespace Caldelor.Terminology {
 					sourceMatchName = matchGroup.Key
 				} into each
 				select new { // flatten term ids into list
-					rc = each,
+					sourceMatch = each,
 					termIds = (from match in each.matchGroup from idInText in match.Groups[1].Value.Split(',') select idInText.Trim()).Distinct()
 				};
 			// The query is deferred: term entries are filtered and grouped only when the caller
 			// enumerates, and each enumeration walks the parsed terms document again.
 			return from y in result select new TermItem
-			{ Name = y.rc.sourceMatchName, // name of the source term matched against the term base
+			{ Name = y.sourceMatch.sourceMatchName, // name of the source term matched against the term base
 			  TermEntries = (from termEntry in termsRoot.XPathSelectElements("./text/body/termEntry") // find all terms based on term ids
 					select new { termEntry = termEntry, id = termEntry.Attribute("id").Value }
 				).Where(entry => y.termIds.Contains(entry.id)
@@ -282,7 +282,7 @@ namespace Caldelor.Terminology {
 				).Select(termGroup => new TermEntry {
 					NameInSourceLanguage = termGroup.Key,
 					NamesInTargetLanguage = termGroup.SelectMany(names => names.targetNames).Distinct(),
-					SourceMatch = y.rc.sourceMatchName
+					SourceMatch = y.sourceMatch.sourceMatchName
 				}) };
 		}
 
